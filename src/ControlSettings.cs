@@ -76,3 +76,9 @@ public class MyInputBinding{
     public Button keyboardButton;
     public InputActionReference reference;
 }
+
+public enum PlayerAction{
+    Move,
+    Jump,
+    Bounce
+}

@@ -42,7 +42,7 @@ public class TheInevitabilityOfDeath : MonoBehaviour
 
         // Without a save system the start position is used as the respawn point.
         if (SaveSystem.instance) { //Checks that the save system exists in the project, so that it doesn't break when loadTest is true
-            CheckPoint lastCheckpoint = CheckpointManager.Instance.GetFromId(SaveSystem.data.lastCheckPoint);
+            GameObject lastCheckpoint = CheckpointManager.Instance.GetFromId(SaveSystem.data.lastCheckPoint);
             rb.position = lastCheckpoint.transform.position;
         }
 

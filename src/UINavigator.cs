@@ -102,5 +102,18 @@ public struct ButtonData {
     }
 }
 
+public enum MenuState {
+    Main,
+    Play,
+    Settings
+}
+
+[System.Serializable]
+public class MenuStateData {
+    public MenuState state;
+    public UIDocument menuElement;
+    public ButtonData[] buttons;
+}
+
 [System.Serializable]
 public class MenuStateEvent : UnityEvent<MenuState> {}
