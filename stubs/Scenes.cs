@@ -10,14 +10,14 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        internal static int? pending;
+        internal static readonly System.Collections.Generic.Queue<int> pending = new System.Collections.Generic.Queue<int>();
         static Scene active;
         public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         public static Scene GetActiveScene() => active;
 
         /// <summary>Loads at the end of the frame: every object not kept is destroyed, then sceneLoaded builds the new scene.</summary>
-        public static void LoadScene(int sceneBuildIndex) => pending = sceneBuildIndex;
+        public static void LoadScene(int sceneBuildIndex) => pending.Enqueue(sceneBuildIndex);
 
         internal static void Load(int index)
         {
@@ -31,7 +31,7 @@ namespace UnityEngine.SceneManagement
 
         internal static void Reset()
         {
-            pending = null;
+            pending.Clear();
             active = default;
             sceneLoaded = null;
         }
