@@ -179,7 +179,7 @@ public static class Scenes
             "_coyoteTime", 0.1f, "_maxFallSpeed", 20f, "_addedUpGravity", 5f, "_addedDownGravity", 10f,
             "_maxSpeed", 8f, "_stopFriction", 10f, "_acceleration", 0.5f,
             "_addedWallJumpVel", 6f, "wallSlideDrag", 5f, "wallSlideSpeedDecay", 10f, "vertWallJumpMultiplier", 4f, "wallhangTime", 0.3f,
-            "glideStrength", 50f, "upHorizontal", 1f, "downHorizontal", 1f, "glideLeftRightAcc", 0.3f, "upDraftForce", 1500f,
+            "glideStrength", 50f, "upHorizontal", 1f, "downHorizontal", 1f, "glideLeftRightAcc", 0.3f, "upDraftForce", 5000f,
             "doNotGlideLayerMask", (LayerMask)(1 << WallLayer));
         if (NewInputs) Add<NewInputs>(cat);
         else Add<PlayerInput>(cat, "_jump1", KeyCode.Space, "_left1", KeyCode.A, "_left2", KeyCode.LeftArrow, "_right1", KeyCode.D,

@@ -17,7 +17,7 @@ public class NewInputs : MonoBehaviour
         playerControls = new PlayerControls();
 
         mv = GetComponent<CharacterMovement>();
-        hitting = GetComponent<Hitting>();
+        hitting = GetComponentInChildren<Hitting>();
     }
 
     private void OnEnable() {
