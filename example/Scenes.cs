@@ -198,7 +198,7 @@ public static class Scenes
         GameObject sounds = Make("Sounds", hit.transform, 0, 0);
         Add<PlayerSoundManager>(sounds, "runningSource", Source(sounds, "Run", true), "jumpSource", Source(sounds, "Jump"),
             "prrSource", Source(sounds), "landSource", Source(sounds), "bounceSource", Source(sounds),
-            "runningSpeedThreshold", 1f, "jumpPitchDivider", 20f, "maxJumpPitch", 1.5f, "baseJumpPitch", 1f,
+            "runningSpeedThreshold", 1f, "jumpPitchDivider", 20f, "maxJumpPitch", 1.3f, "baseJumpPitch", 1f,
             "prrSounds", new[] { new AudioClip("Prr") }, "jumpPrrChance", 0f, "checkpointPrrChance", 0f,
             "landSounds", new[] { new AudioClip("Land") }, "maxLandVolume", 1f, "maxLandSpeed", 20f,
             "bounceSounds", new[] { new AudioClip("Boing") }, "minBounceVol", 0.3f, "bounceVolMult", 0.05f);

@@ -12,6 +12,11 @@ public class MovementTests : Game
 
     static CharacterMovement Movement(Level level) => level.cat.GetComponent<CharacterMovement>();
 
+    static T Get<T>(object target, string field)
+        => (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+
+    static bool Playing(Level level, string state) => level.cat.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
+
     /// <summary>Runs frames until the cat stands again, and gives the highest point on the way.</summary>
     static float Peak(Level level)
     {
@@ -150,5 +155,168 @@ public class MovementTests : Game
         Run(1, KeyCode.D, KeyCode.J);
         Host.Frames(6);
         Assert.True(level.body.velocity.x < -5);
+    }
+
+    [Fact]
+    public void CameraFollowsFartherBackWithSpeedAndEachUnlockUpToItsCap()
+    {
+        Level level = StartLevel();
+        Transform camera = level.camera.transform;
+        Host.Frames(30);
+        Assert.Equal(-10, camera.position.z, 1);
+        Assert.Equal(0, camera.position.x, 1);
+        Run(40, KeyCode.D);
+        Assert.Equal(-14, camera.position.z, 1);
+
+        Host.Frames(60);
+        Progression.Instance.UnlockWallJump();
+        Progression.Instance.UnlockBounce();
+        Progression.Instance.UnlockGlide();
+        Progression.Instance.UnlockGlideUpdown();
+        Host.Frames(30);
+        Assert.Equal(-14, camera.position.z, 1);
+        Assert.Equal(level.body.position.x, camera.position.x, 1);
+
+        Place(level, -20, 60);
+        Host.Frames(60);
+        Assert.Equal(-19, camera.position.z, 1);
+    }
+
+    [Fact]
+    public void AnimatorPlaysTheStateTheMovementCallsFor()
+    {
+        Level level = StartLevel();
+        Animator animator = level.cat.GetComponent<Animator>();
+        SpriteRenderer sprite = level.cat.GetComponent<SpriteRenderer>();
+        Assert.True(Playing(level, "Idle"));
+        Run(30, KeyCode.A);
+        Assert.True(Playing(level, "Running"));
+        Assert.Equal(1.5f, animator.speed);
+        Assert.True(sprite.flipX);
+        Run(30, KeyCode.D);
+        Host.Frames(60);
+        Assert.True(Playing(level, "Idle"));
+        Assert.False(sprite.flipX);
+
+        Run(2, KeyCode.Space);
+        Assert.True(Playing(level, "Jumping"));
+        Host.Frames(15);
+        Assert.True(Playing(level, "Falling"));
+
+        Progression.Instance.UnlockWallJump();
+        Place(level, -6, 4, -6);
+        Run(10, KeyCode.A);
+        Assert.True(Playing(level, "WallHang"));
+
+        Progression.Instance.UnlockBounce();
+        Place(level, 30, 4.5f);
+        Host.Frames(3);
+        Run(1, KeyCode.J);
+        Assert.True(Playing(level, "TryHit"));
+        Host.Frames(8);
+        Assert.True(Playing(level, "LandHit"));
+
+        Progression.Instance.UnlockGlide();
+        Progression.Instance.UnlockGlideUpdown();
+        Place(level, 20, 10, 4);
+        Host.Hold(KeyCode.Space);
+        Host.Frames(3);
+        Assert.True(Playing(level, "GlideNeutral"));
+        Run(2, KeyCode.Space, KeyCode.W);
+        Assert.True(Playing(level, "GlideUp"));
+        Run(2, KeyCode.Space, KeyCode.S);
+        Assert.True(Playing(level, "GlideDown"));
+    }
+
+    [Fact]
+    public void PlayerSoundsFollowRunningJumpsLandingsBouncesAndPurrByChance()
+    {
+        Level level = StartLevel();
+        PlayerSoundManager sounds = PlayerSoundManager.Instance;
+        AudioSource running = Get<AudioSource>(sounds, "runningSource"), jump = Get<AudioSource>(sounds, "jumpSource");
+        Assert.True(running.mute);
+        Host.Hold(KeyCode.D);
+        Host.Frames(5);
+        Assert.False(running.mute);
+        Host.Frames(25);
+        Host.Release(KeyCode.D);
+        Host.Frames(60);
+        Assert.True(running.mute);
+
+        Run(1, KeyCode.Space);
+        Assert.Equal(1f, jump.pitch, 2);
+        Assert.Contains("Sounds plays Jump", log);
+        Host.Frames(40);
+        Assert.Equal(7.5f / 20, Get<AudioSource>(sounds, "landSource").volume, 1);
+        Run(6, KeyCode.D);
+        Run(1, KeyCode.D, KeyCode.Space);
+        Assert.Equal(1 + level.body.velocity.x / 20, jump.pitch, 2);
+        Assert.InRange(jump.pitch, 1.1f, 1.25f);
+        Host.Frames(40);
+        Run(30, KeyCode.D);
+        Run(1, KeyCode.D, KeyCode.Space);
+        Assert.Equal(1.3f, jump.pitch, 3);
+
+        Progression.Instance.UnlockBounce();
+        float bounce = 0;
+        level.cat.GetComponentInChildren<Hitting>().onBounce.AddListener(speed => bounce = speed);
+        Place(level, 30, 4.5f);
+        Host.Frames(3);
+        Run(1, KeyCode.J);
+        Host.Frames(10);
+        Assert.True(bounce > 5);
+        Assert.Equal(0.3f + bounce * 0.05f, Get<AudioSource>(sounds, "bounceSource").volume, 3);
+        Assert.Contains("Sounds plays Boing", log);
+
+        Assert.DoesNotContain("Sounds plays Prr", log);
+        Host.Set(sounds, "jumpPrrChance", 1f);
+        Host.Frames(60);
+        Run(1, KeyCode.Space);
+        Assert.Contains("Sounds plays Prr", log);
+    }
+
+    [Fact]
+    public void NewInputsMoveJumpAndBounceThroughPlayerControls()
+    {
+        Scenes.NewInputs = true;
+        Level level = StartLevel();
+        Assert.Null(level.cat.GetComponent<PlayerInput>());
+        Run(30, KeyCode.D);
+        Assert.Equal(8f, level.body.velocity.x, 3);
+        Host.Frames(60);
+        Run(1, KeyCode.Space);
+        Assert.True(level.body.velocity.y > 6);
+        Host.Frames(40);
+
+        Progression.Instance.UnlockBounce();
+        Run(20, KeyCode.RightArrow);
+        Run(1, KeyCode.RightArrow, KeyCode.J);
+        Host.Frames(6);
+        Assert.True(level.body.velocity.x < -5);
+    }
+
+    [Fact]
+    public void QwopKeysTurnEachLegsMotorEitherWay()
+    {
+        var body = new GameObject("Body");
+        body.SetActive(false);
+        HingeJoint2D back = new GameObject("Back").AddComponent<HingeJoint2D>(), front = new GameObject("Front").AddComponent<HingeJoint2D>();
+        back.transform.parent = body.transform;
+        front.transform.parent = body.transform;
+        QWOPController controller = body.AddComponent<QWOPController>();
+        Host.Set(controller, "backLeg", back);
+        Host.Set(controller, "frontLeg", front);
+        Host.Set(controller, "muscleStrength", 100f);
+        body.SetActive(true);
+
+        Run(1, KeyCode.Q, KeyCode.P);
+        Assert.Equal(-100, back.motor.motorSpeed);
+        Assert.Equal(100, front.motor.motorSpeed);
+        Run(1, KeyCode.W, KeyCode.O);
+        Assert.Equal(100, back.motor.motorSpeed);
+        Assert.Equal(-100, front.motor.motorSpeed);
+        Host.Frame();
+        Assert.Equal(0, back.motor.motorSpeed);
+        Assert.Equal(0, front.motor.motorSpeed);
     }
 }
