@@ -12,7 +12,18 @@ namespace UnityEngine
         public float drag;
         public float gravityScale = 1;
         public bool isKinematic;
-        public RigidbodyConstraints2D constraints;
+        RigidbodyConstraints2D frozen;
+
+        /// <summary>FreezeAll stops the body where it is; a velocity given while frozen moves it once it is free.</summary>
+        public RigidbodyConstraints2D constraints
+        {
+            get => frozen;
+            set
+            {
+                if (value == RigidbodyConstraints2D.FreezeAll) velocity = Vector2.zero;
+                frozen = value;
+            }
+        }
 
         public Vector2 position
         {
@@ -124,7 +135,6 @@ namespace UnityEngine
             float dt = Time.fixedDeltaTime;
             foreach (Rigidbody2D rb in Lifecycle.components.OfType<Rigidbody2D>().Where(r => !r.destroyed && r.gameObject.activeInHierarchy).ToList())
             {
-                if (rb.constraints == RigidbodyConstraints2D.FreezeAll) rb.velocity = Vector2.zero;
                 if (rb.isKinematic || rb.constraints == RigidbodyConstraints2D.FreezeAll) continue;
                 rb.velocity += gravity * rb.gravityScale * dt;
                 rb.velocity *= 1 / (1 + rb.drag * dt);

@@ -144,8 +144,9 @@ public class MovementTests : Game
         for (int i = 0; i < 20 && bounces.Count == 0; i++) Host.Frame();
         Assert.Single(bounces);
         Assert.True(bounces[0] > 2);
+        Vector2 frozen = level.body.position;
         Host.Frames(2);
-        Assert.Equal(Vector2.zero, level.body.velocity);
+        Assert.Equal(frozen, level.body.position);
         for (int i = 0; i < 10 && level.body.velocity.y <= 0; i++) Host.Frame();
         Assert.Equal(bounces[0] + 3, level.body.velocity.y, 2);
 
@@ -318,5 +319,70 @@ public class MovementTests : Game
         Host.Frame();
         Assert.Equal(0, back.motor.motorSpeed);
         Assert.Equal(0, front.motor.motorSpeed);
+    }
+
+    [Fact]
+    public void AbilitiesDoNothingBeforeTheirUnlock()
+    {
+        Level level = StartLevel();
+        Place(level, -6, 4, -6);
+        Run(10, KeyCode.A);
+        Assert.False(Movement(level).wallHanging);
+
+        Place(level, 20, 10, 4);
+        Run(10, KeyCode.Space);
+        Assert.False(Movement(level).isGliding);
+
+        int bounces = 0;
+        level.cat.GetComponentInChildren<Hitting>().onBounce.AddListener(speed => bounces++);
+        Place(level, 30, 4.5f);
+        Host.Frames(3);
+        Run(1, KeyCode.J);
+        Assert.False(level.cat.GetComponentInChildren<Hitting>().tryingHit);
+        Host.Frames(10);
+        Assert.Equal(0, bounces);
+
+        Progression.Instance.UnlockGlide();
+        Place(level, 20, 10, 4);
+        Run(10, KeyCode.Space, KeyCode.W);
+        Assert.True(Movement(level).isGliding);
+        Assert.Equal(0, Movement(level).vertDir);
+    }
+
+    [Fact]
+    public void SameWallAgainNeedsAGroundTouchOrTheOtherWall()
+    {
+        Level level = StartLevel();
+        Progression.Instance.UnlockWallJump();
+        Place(level, -6, 4, -6);
+        Run(10, KeyCode.A);
+        Run(2, KeyCode.Space);
+        Assert.True(level.body.velocity.x > 6);
+
+        Place(level, -6, 4, -6);
+        Run(10, KeyCode.A);
+        Assert.False(Movement(level).wallHanging);
+
+        Place(level, 68, 4, 6);
+        Run(10, KeyCode.D);
+        Assert.True(Movement(level).wallHanging);
+        Run(2, KeyCode.Space);
+
+        Place(level, 60, 4, 6);
+        Host.Frames(40);
+        Place(level, 68, 4, 6);
+        Run(10, KeyCode.D);
+        Assert.True(Movement(level).wallHanging);
+    }
+
+    [Fact]
+    public void NoCoyoteJumpOnceCoyoteTimeHasPassed()
+    {
+        Level level = StartLevel();
+        Place(level, 40.3f, 0.5f, 8);
+        while (Movement(level).IsGrounded) Host.Frame();
+        Host.Frames(6);
+        Run(1, KeyCode.Space);
+        Assert.True(level.body.velocity.y < 0);
     }
 }
