@@ -36,7 +36,7 @@ public class CutsceneManager : MonoBehaviour
 
     public void StartIntroCutscene()
     {
-        
+        StartCutscene();
     }
 
     public void EndIntroCutscene()

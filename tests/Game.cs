@@ -54,6 +54,17 @@ public abstract class Game : IDisposable
         Host.Release(keys);
     }
 
+    protected static void Place(Level level, float x, float y, float vx = 0, float vy = 0)
+    {
+        level.body.position = new Vector2(x, y);
+        level.body.velocity = new Vector2(vx, vy);
+    }
+
+    protected static CharacterMovement Movement(Level level) => level.cat.GetComponent<CharacterMovement>();
+
+    protected static T Get<T>(object target, string field)
+        => (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+
     public void Dispose()
     {
         Host.Reset(saveFolder);

@@ -4,17 +4,6 @@ using Xunit;
 
 public class MovementTests : Game
 {
-    static void Place(Level level, float x, float y, float vx = 0, float vy = 0)
-    {
-        level.body.position = new Vector2(x, y);
-        level.body.velocity = new Vector2(vx, vy);
-    }
-
-    static CharacterMovement Movement(Level level) => level.cat.GetComponent<CharacterMovement>();
-
-    static T Get<T>(object target, string field)
-        => (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
-
     static bool Playing(Level level, string state) => level.cat.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
 
     /// <summary>Runs frames until the cat stands again, and gives the highest point on the way.</summary>
