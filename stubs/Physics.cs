@@ -57,9 +57,7 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
         public Vector2 relativeVelocity { get; internal set; }
         public ContactPoint2D[] contacts { get; internal set; }
     }
@@ -79,7 +77,6 @@ namespace UnityEngine
     public struct JointMotor2D
     {
         public float motorSpeed;
-        public float maxMotorTorque;
     }
 
     public class HingeJoint2D : Behaviour
@@ -176,8 +173,8 @@ namespace UnityEngine
                     var point = new Vector2((System.Math.Max(a.Min.x, b.Min.x) + System.Math.Min(a.Max.x, b.Max.x)) / 2,
                         (System.Math.Max(a.Min.y, b.Min.y) + System.Math.Min(a.Max.y, b.Max.y)) / 2);
                     string collisionMessage = entered ? "OnCollisionEnter2D" : "OnCollisionStay2D";
-                    Send(a, collisionMessage, new Collision2D { collider = b, otherCollider = a, relativeVelocity = relative, contacts = new[] { new ContactPoint2D { point = point, normal = normal } } });
-                    Send(b, collisionMessage, new Collision2D { collider = a, otherCollider = b, relativeVelocity = -relative, contacts = new[] { new ContactPoint2D { point = point, normal = -normal } } });
+                    Send(a, collisionMessage, new Collision2D { collider = b, relativeVelocity = relative, contacts = new[] { new ContactPoint2D { point = point, normal = normal } } });
+                    Send(b, collisionMessage, new Collision2D { collider = a, relativeVelocity = -relative, contacts = new[] { new ContactPoint2D { point = point, normal = -normal } } });
                 }
             }
             foreach (var pair in touching.Where(p => !now.ContainsKey(p.Key)).ToList())
@@ -191,8 +188,8 @@ namespace UnityEngine
                 }
                 else
                 {
-                    Send(a, "OnCollisionExit2D", new Collision2D { collider = b, otherCollider = a, contacts = new ContactPoint2D[0] });
-                    Send(b, "OnCollisionExit2D", new Collision2D { collider = a, otherCollider = b, contacts = new ContactPoint2D[0] });
+                    Send(a, "OnCollisionExit2D", new Collision2D { collider = b, contacts = new ContactPoint2D[0] });
+                    Send(b, "OnCollisionExit2D", new Collision2D { collider = a, contacts = new ContactPoint2D[0] });
                 }
             }
             touching = now;
