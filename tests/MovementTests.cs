@@ -4,6 +4,15 @@ using Xunit;
 
 public class MovementTests : Game
 {
+    /// <summary>Runs right on the ground, hits, and gives the speed after the turnaround bounce.</summary>
+    static float HitWhileRunning(Level level, KeyCode right)
+    {
+        Run(20, right);
+        Run(1, right, KeyCode.J);
+        Host.Frames(6);
+        return level.body.velocity.x;
+    }
+
     static bool Playing(Level level, string state) => level.cat.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
 
     /// <summary>Runs frames until the cat stands again, and gives the highest point on the way.</summary>
@@ -141,10 +150,7 @@ public class MovementTests : Game
 
         Place(level, 0, 0.5f);
         Host.Frames(30);
-        Run(20, KeyCode.D);
-        Run(1, KeyCode.D, KeyCode.J);
-        Host.Frames(6);
-        Assert.True(level.body.velocity.x < -5);
+        Assert.True(HitWhileRunning(level, KeyCode.D) < -5);
     }
 
     [Fact]
@@ -279,10 +285,7 @@ public class MovementTests : Game
         Host.Frames(40);
 
         Progression.Instance.UnlockBounce();
-        Run(20, KeyCode.RightArrow);
-        Run(1, KeyCode.RightArrow, KeyCode.J);
-        Host.Frames(6);
-        Assert.True(level.body.velocity.x < -5);
+        Assert.True(HitWhileRunning(level, KeyCode.RightArrow) < -5);
     }
 
     [Fact]
