@@ -146,7 +146,7 @@ public static class Scenes
 
         level.camera = Make("Camera", null, 0, 0);
         Add<CameraFollowPlayer>(level.camera, "_player", level.cat, "_cameraBaseDist", 10f, "_cameraMaxDist", 15f, "cameraDistMult", 0.5f,
-            "addedDistPerUnlock", 1f, "_lerpSpeed", 0.2f, "anticipatePlayerMult", 0.5f, "relativeTargetmoveSpeed", 5f);
+            "addedDistPerUnlock", 1f, "_lerpSpeed", 0.2f, "anticipatePlayerMult", 0.5f, "relativeTargetmoveSpeed", 5f, "anticipateMaxDist", 2f);
 
         level.cutscene = Make("Cutscene", null, 0, 0);
         Add<Animator>(level.cutscene).enabled = false;

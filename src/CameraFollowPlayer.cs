@@ -74,9 +74,9 @@ public class CameraFollowPlayer : MonoBehaviour
 
         relativeTargetPos = ClampedLerp(relativeTargetPos, relativeTargetPosTarget, relativeTargetmoveSpeed * Time.deltaTime);
 
-        if ((relativeTargetPos - transform.position).magnitude < anticipateMaxDist)
+        if (relativeTargetPos.magnitude > anticipateMaxDist)
         {
-            relativeTargetPos = transform.position + relativeTargetPos.normalized * anticipateMaxDist;
+            relativeTargetPos = relativeTargetPos.normalized * anticipateMaxDist;
         }
 
         // _lerpSpeed is the fraction of the gap closed each frame. It is not scaled by deltaTime,

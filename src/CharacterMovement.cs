@@ -211,13 +211,11 @@ public class CharacterMovement : MonoBehaviour {
         //Reset target dir
         _targetDir = Vector2.zero;
 
-        // onLeaveGround is invoked on every airborne physics step, not only on the step the ground
-        // is left.
         if (!wasGrounded && IsGrounded) {
             wasGrounded = true;
             onLand.Invoke();
         }
-        else if(!IsGrounded) {
+        else if(wasGrounded && !IsGrounded) {
             wasGrounded = false;
             onLeaveGround.Invoke();
         }
@@ -231,8 +229,7 @@ public class CharacterMovement : MonoBehaviour {
         if (queuedWallJump && !IsGrounded) {
             DoWallJump();
         }
-        
-        if (IsGrounded || _coyoteTimeActive) {
+        else if (IsGrounded || _coyoteTimeActive) {
             onJumpWithSpeed.Invoke(Mathf.Abs(rb.velocity.x));
             DoJump();
         } else {
@@ -315,7 +312,7 @@ public class CharacterMovement : MonoBehaviour {
                 hasJumped = true;
             }
             //if you hit a wall while in the air, jump off the wall
-            if (wallHanging || queuedWallJump) {
+            else if (wallHanging || queuedWallJump) {
                 // Moves the stored wall speed toward zero, but stops once it is within 1 of zero.
                 if(wallhangEntranceSpeed > 1) {
                     wallhangEntranceSpeed -= wallSlideSpeedDecay * Time.deltaTime;
@@ -368,7 +365,8 @@ public class CharacterMovement : MonoBehaviour {
         // Restores the drag read in Start; every path out of the slide has to pass through here.
         rb.drag = normalDrag;
 
-        queuedWallJump = true;
+        // A hang that ended in a wall jump leaves none queued.
+        queuedWallJump = touchedGroundSinceWallJump;
 
         yield return new WaitForSeconds(_coyoteTime);
 
@@ -381,11 +379,12 @@ public class CharacterMovement : MonoBehaviour {
     /// </summary>
     void DoWallJump() {
         wallHanging = false;
+        queuedWallJump = false;
 
         lastJumpedWallRight = wallRight;
 
         DoJump();
-        onJumpWithSpeed.Invoke(wallhangEntranceSpeed);
+        onJumpWithSpeed.Invoke(Mathf.Abs(wallhangEntranceSpeed));
         
 
         if (wallRight) {

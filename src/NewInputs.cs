@@ -26,7 +26,6 @@ public class NewInputs : MonoBehaviour
 
         jump = playerControls.Player.Jump;
         jump.Enable();
-        // These handlers are never removed, so each enable adds them again.
         jump.performed += Jump;
         jump.canceled += ReleaseJump;
 
@@ -38,7 +37,10 @@ public class NewInputs : MonoBehaviour
     private void OnDisable() {
         move.Disable();
         jump.Disable();
+        jump.performed -= Jump;
+        jump.canceled -= ReleaseJump;
         bounce.Disable();
+        bounce.performed -= Bounce;
     }
 
     void Jump(InputAction.CallbackContext callbackContext) {

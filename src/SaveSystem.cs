@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -53,15 +54,18 @@ public class SaveSystem : MonoBehaviour
         data = new SaveData();
     }
 
+    private static Task saving = Task.CompletedTask;
+
     /// <summary>
     /// This is async void, so callers never wait for the write. The JSON is built before the await,
-    /// so later changes are left out of this write.
+    /// so later changes are left out of this write. Each write waits for the one before it.
     /// </summary>
     public static async void DoSave()
     {
         string saveData = JsonUtility.ToJson(data);
         System.IO.Directory.CreateDirectory(Application.streamingAssetsPath);
-        await System.IO.File.WriteAllTextAsync(fileName, saveData);
+        string file = fileName;
+        await (saving = saving.ContinueWith(previous => System.IO.File.WriteAllTextAsync(file, saveData)).Unwrap());
         Debug.Log("Data saved");
     }
 

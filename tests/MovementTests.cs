@@ -49,8 +49,9 @@ public class MovementTests : Game
     {
         Level level = StartLevel();
         var landings = new List<float>();
-        int lands = 0;
+        int lands = 0, leaves = 0;
         Movement(level).onLand.AddListener(() => lands++);
+        Movement(level).onLeaveGround.AddListener(() => leaves++);
         Movement(level).onlandWithSpeed.AddListener(landings.Add);
 
         Run(1, KeyCode.Space);
@@ -62,6 +63,7 @@ public class MovementTests : Game
 
         Assert.True(held > tapped + 0.3f, $"held {held}, tapped {tapped}");
         Assert.Equal(2, lands);
+        Assert.Equal(2, leaves);
         Assert.Equal(2, landings.Count);
         Assert.All(landings, speed => Assert.True(speed > 5));
     }
@@ -96,6 +98,23 @@ public class MovementTests : Game
         Assert.False(Movement(level).wallHanging);
         Assert.True(level.body.velocity.x > 6);
         Assert.True(level.body.velocity.y > 4);
+        float kicked = level.body.velocity.x;
+        Host.Frame();
+        Run(1, KeyCode.Space);
+        Assert.True(level.body.velocity.x < kicked);
+
+        Progression.Instance.UnlockGlide();
+        Place(level, 68, 4, 6);
+        Run(8, KeyCode.D);
+        Host.Frames(20);
+        Run(2, KeyCode.A);
+        Run(1, KeyCode.Space);
+        kicked = level.body.velocity.x;
+        Assert.True(kicked < -6);
+        Assert.False(Movement(level).isGliding);
+        Host.Frame();
+        Run(1, KeyCode.Space);
+        Assert.True(level.body.velocity.x > kicked);
     }
 
     [Fact]
@@ -163,6 +182,7 @@ public class MovementTests : Game
         Assert.Equal(0, camera.position.x, 1);
         Run(40, KeyCode.D);
         Assert.Equal(-14, camera.position.z, 1);
+        Assert.InRange(camera.position.x - level.body.position.x, 1f, 2f);
 
         Host.Frames(60);
         Progression.Instance.UnlockWallJump();
@@ -280,8 +300,13 @@ public class MovementTests : Game
         Run(30, KeyCode.D);
         Assert.Equal(8f, level.body.velocity.x, 3);
         Host.Frames(60);
+        int jumps = 0;
+        Movement(level).onJump.AddListener(() => jumps++);
+        level.cat.GetComponent<NewInputs>().enabled = false;
+        level.cat.GetComponent<NewInputs>().enabled = true;
         Run(1, KeyCode.Space);
         Assert.True(level.body.velocity.y > 6);
+        Assert.Equal(1, jumps);
         Host.Frames(40);
 
         Progression.Instance.UnlockBounce();

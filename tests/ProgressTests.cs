@@ -94,6 +94,10 @@ public class ProgressTests : Game
         SaveSystem.DoSave();
         Host.Frame();
         Assert.True(Saved().unlockedGlide);
+        Progression.Instance.UnlockWallJump();
+        Progression.Instance.UnlockBounce();
+        Host.Frame();
+        Assert.True(Saved().unlockedBounce);
 
         Restart();
         Assert.True(SaveSystem.data.unlockedGlide);
