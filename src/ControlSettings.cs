@@ -61,7 +61,7 @@ public class ControlSettings : MonoBehaviour
                 // Only the first binding of the action is shown, as a human readable path without
                 // the device name.
                 binding.keyboardButton.text = InputControlPath.ToHumanReadableString(binding.reference.action.bindings[0].effectivePath, InputControlPath.HumanReadableStringOptions.OmitDevice);
-                rebindingOperation.Dispose();
+                operation.Dispose();
                 binding.reference.action.Enable();
         }).Start();
         

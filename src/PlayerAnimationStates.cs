@@ -35,10 +35,13 @@ public class PlayerAnimationStates : MonoBehaviour
         if(!characterMovement.isGliding) {
             if (characterMovement.wallHanging) {
                 animator.Play("WallHang");
+                animator.speed = 1;
             } else if (hit.landingHit) {
                 animator.Play("LandHit");
+                animator.speed = 1;
             } else if (hit.tryingHit) {
                 animator.Play("TryHit");
+                animator.speed = 1;
             } else if (rb.velocity.y > 0) {
                 animator.Play("Jumping");
                 animator.speed = 1;
@@ -60,6 +63,7 @@ public class PlayerAnimationStates : MonoBehaviour
                 animator.speed = 1;
             }
         } else {
+            animator.speed = 1;
             if (characterMovement.vertDir > .1f) {
                 animator.Play("GlideUp");
             } else if(characterMovement.vertDir < -.1f) {

@@ -13,10 +13,14 @@ public class Progression : MonoBehaviour
 
 	void Awake()
 	{
-		// The first instance becomes the singleton, and later copies do not replace it.
+		// The first instance becomes the singleton, and later copies are destroyed.
 		if (Instance == null)
 		{
 			Instance = this;
+		}
+		else
+		{
+			Destroy(gameObject);
 		}
 	}
 

@@ -17,6 +17,10 @@ public class SaveSystem : MonoBehaviour
         {
             instance = this;
         }
+        else
+        {
+            Destroy(gameObject);
+        }
     }
 
     public UnityEvent updateSaveData = new UnityEvent();

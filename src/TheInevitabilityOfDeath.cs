@@ -25,9 +25,9 @@ public class TheInevitabilityOfDeath : MonoBehaviour
     Hitting hit;
 
     private void FixedUpdate() {
-        // Falling below y -100 kills the player; OnDeath runs again each physics step until it
-        // rises above that.
-        if(transform.position.y < -100) {
+        // Falling below y -100 kills the player once; the body stays kinematic until it has
+        // respawned.
+        if(transform.position.y < -100 && !rb.isKinematic) {
             OnDeath();
         }
     }

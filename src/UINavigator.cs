@@ -41,6 +41,10 @@ public class UINavigator : MonoBehaviour
         cancel.performed += GoBack;
     }
 
+    private void OnDisable() {
+        cancel.performed -= GoBack;
+    }
+
     void RegisterButtons() {
         foreach (MenuStateData state in menuStates) {
             foreach (ButtonData data in state.buttons) {
