@@ -21,7 +21,7 @@ public class WindItem : MonoBehaviour
         animator = GetComponent<Animator>();
         // Offsets the animation by time and x position over a 10-unit wave, so wind pulses travel
         // along x at 10 units a second; x 3 at load time 0 gives offset 0.3.
-        animator.SetFloat("CycleOffset", (((Time.timeSinceLevelLoad * 10f) + transform.position.x) % 10f) / 10f);
+        animator.SetFloat("CycleOffset", (((Time.timeSinceLevelLoad * windSpeed) + transform.position.x) % waveLength) / waveLength);
     }
 
     void Update()
@@ -30,8 +30,8 @@ public class WindItem : MonoBehaviour
     }
 
     private bool GetWindActive() {
-        Debug.Log((Time.timeSinceLevelLoad * 10f) + transform.position.x);
+        Debug.Log((Time.timeSinceLevelLoad * windSpeed) + transform.position.x);
         // The wind is active for the first 4 of every 10 units of the wave.
-        return ((Time.timeSinceLevelLoad * 10f) + transform.position.x) % 10f < 4f;
+        return ((Time.timeSinceLevelLoad * windSpeed) + transform.position.x) % waveLength < topLength;
     }
 }
