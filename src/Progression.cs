@@ -8,7 +8,6 @@ public class Progression : MonoBehaviour
 	public bool glideUnlocked = false;
 	public bool glideUpDownUnlocked = false;
 
-	[SerializeField]
 	public static Progression Instance { get; private set; }
 
 	void Awake()

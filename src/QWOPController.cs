@@ -7,13 +7,13 @@ using UnityEngine.InputSystem;
 /// </summary>
 public class QWOPController : MonoBehaviour
 {
-    [field: SerializeField]
+    [SerializeField]
     private HingeJoint2D backLeg;
 
-    [field: SerializeField]
+    [SerializeField]
     private HingeJoint2D frontLeg;
 
-    [field: SerializeField]
+    [SerializeField]
     private float muscleStrength;
     private float backDirection;
     private float frontDirection;
