@@ -160,7 +160,7 @@ public class CollisionEvents : MonoBehaviour
             bool found = false;
             foreach (string tag in requiredTag)
             {
-                if (collision.GetComponent<Collider>().gameObject.CompareTag(tag))
+                if (collision.CompareTag(tag))
                 {
                     found = true;
                 }
