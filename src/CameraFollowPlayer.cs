@@ -26,9 +26,9 @@ public class CameraFollowPlayer : MonoBehaviour
     {
         _playerRb = _player.GetComponent<Rigidbody2D>();
 
-        Vector3 rot = new Vector3(_player.transform.position.x, _player.transform.position.y, -_cameraBaseDist);
+        Vector3 targetPos = new Vector3(_player.transform.position.x, _player.transform.position.y, -_cameraBaseDist);
 
-        transform.position = rot;
+        transform.position = targetPos;
     }
 
     void Update()
@@ -67,7 +67,7 @@ public class CameraFollowPlayer : MonoBehaviour
         if (cameraDist > _cameraMaxDist + progressionAddedDist)
             cameraDist = _cameraMaxDist + progressionAddedDist;
 
-        Vector3 rot = new Vector3(_player.transform.position.x, _player.transform.position.y, -cameraDist);
+        Vector3 targetPos = new Vector3(_player.transform.position.x, _player.transform.position.y, -cameraDist);
 
         // The lead is horizontal only and scales with the player's x velocity.
         Vector3 relativeTargetPosTarget = new Vector3(anticipatePlayerMult * _playerRb.velocity.x, 0, 0);
@@ -81,7 +81,7 @@ public class CameraFollowPlayer : MonoBehaviour
 
         // _lerpSpeed is the fraction of the gap closed each frame. It is not scaled by deltaTime,
         // so the catch-up speed depends on the frame rate.
-        vel = (relativeTargetPos + rot - transform.position) * _lerpSpeed;
+        vel = (relativeTargetPos + targetPos - transform.position) * _lerpSpeed;
 
         transform.position += vel;
     }

@@ -433,18 +433,18 @@ public class CharacterMovement : MonoBehaviour {
             targetDir = new Vector2(targetDir.x, -targetDir.y);
         }
 
-        Vector2 pr = Vector2.Dot(targetDir, rb.velocity) * targetDir;
-        Debug.DrawRay(transform.position, pr - rb.velocity, Color.red, .1f);
+        Vector2 projected = Vector2.Dot(targetDir, rb.velocity) * targetDir;
+        Debug.DrawRay(transform.position, projected - rb.velocity, Color.red, .1f);
 
         // Removes 1 - 0.5^(glideStrength*dt) of the off-direction velocity per step; with
         // glideStrength 50 and dt 0.02 half of it goes.
-        rb.velocity -= (rb.velocity - pr) * (1 - (Mathf.Pow(.5f, glideStrength * Time.fixedDeltaTime)));
+        rb.velocity -= (rb.velocity - projected) * (1 - (Mathf.Pow(.5f, glideStrength * Time.fixedDeltaTime)));
     }
 
     [HideInInspector]
     public float vertDir;
 
-    public void ChangeVertDist(float value) {
+    public void ChangeVertDir(float value) {
         vertDir = value;
     }
 

@@ -38,7 +38,7 @@ public class ControlSettings : MonoBehaviour
             // registering on it is logged with the button name so setup carries on.
             bind.keyboardButton = doc.rootVisualElement.Q(bind.keyboardButtonName) as Button;
             try {
-                bind.keyboardButton.RegisterCallback<ClickEvent, MyInputBinding>((bindKeyboard, bind) => {
+                bind.keyboardButton.RegisterCallback<ClickEvent, MyInputBinding>((evt, bind) => {
                     ListenForKeyboard(bind);
                 }, bind);
             } catch (System.Exception e) {

@@ -66,6 +66,6 @@ public class NewInputs : MonoBehaviour
         }
 
         // The full analog vertical value goes to the glide, without rounding.
-        mv.ChangeVertDist(moveVec.y);
+        mv.ChangeVertDir(moveVec.y);
     }
 }

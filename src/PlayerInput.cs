@@ -87,7 +87,7 @@ public class PlayerInput : MonoBehaviour
                 vertDir--;
             }
 
-            _cm.ChangeVertDist(vertDir);
+            _cm.ChangeVertDir(vertDir);
         }
 
         // Holding both directions adds nothing, because the two moves cancel.

@@ -68,7 +68,7 @@ public class PlayerSoundManager : MonoBehaviour
     {
         rb = GetComponentInParent<Rigidbody2D>();
         mv = GetComponentInParent<CharacterMovement>();
-        mv.onJumpWithSpeed.AddListener(OnWallJump);
+        mv.onJumpWithSpeed.AddListener(OnJump);
         mv.onlandWithSpeed.AddListener(OnLand);
         // The listeners are added in Start, so events raised before the first frame make no sound.
         GetComponentInParent<TheInevitabilityOfDeath>().onEnterCheckpoint.AddListener(HitCheckPoint);
@@ -99,7 +99,7 @@ public class PlayerSoundManager : MonoBehaviour
         runningSource.mute = true;
     }
 
-    public void OnWallJump(float speed) {
+    public void OnJump(float speed) {
         
         // Pitch rises with jump speed in either direction: base 1, divider 20 and speed 10 give
         // pitch 1.5, then it is capped at maxJumpPitch.
